@@ -63,6 +63,19 @@ namespace LanroRio
         public static int colmnWidth = 300;
 		public static string soundForError = "Default";
 		public static bool deActivateOKButtonOnError = false;
+		public const int YMA_ENTER_KEY = 13;
+		public const int YMA_HOTKEY_HELP = 1;
+		public const int YMA_HOTKEY_F2 = 2;
+		public const int YMA_HOTKEY_F3 = 3;
+		public const int YMA_HOTKEY_F4 = 4;
+		public const int YMA_HOTKEY_F5 = 5;
+		public const int YMA_HOTKEY_F6 = 6;
+		public const int YMA_HOTKEY_F7 = 7;
+		public const int YMA_HOTKEY_F8 = 8;
+		public const int YMA_HOTKEY_F9 = 9;
+		public const int YMA_HOTKEY_F10 = 10;
+		public const int YMA_HOTKEY_F11 = 11;
+		public const int YMA_HOTKEY_F12 = 12;
 
         // Back Compatible related variables.
 	    private static bool bcMode;
@@ -287,7 +300,7 @@ namespace LanroRio
                 {
                     errorsExists = true;
                 }
-                else
+                else if (null != callingForm)
                 {
                     if (null != callingForm)
                         callingForm.SetExecuteActionTarget(null);
@@ -673,6 +686,7 @@ namespace LanroRio
 			try
 			{	
 				yForm = new YMAForm(xmlDoc, viewNumber);
+				yForm.Show();
 				YMAFieldData fld = null;
 				fld =(YMAFieldData) yForm.fieldsHashTable[yForm.GetFocusFieldName()];
 				if (fld != null)
@@ -681,7 +695,6 @@ namespace LanroRio
 					if (ctrl != null)
 						ctrl.Focus();
 				}
-				yForm.Show();
 				YMAScreenStack.GetInstance().PushScreen(xmlDoc);
 			}
 			catch (System.Exception e)

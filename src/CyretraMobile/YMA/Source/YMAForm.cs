@@ -661,7 +661,7 @@ namespace LanroRio
 					targetUrl = targetUrl + "&" + colStr;
 				else 
 					targetUrl = targetUrl + "?" + colStr;
-				YMAUtil.SendRequest("" , targetUrl, this);
+				this.BeginInvoke((MethodInvoker)delegate { YMAUtil.SendRequest("" , targetUrl, this); });
 			}
 		}
 		/// <summary>
@@ -975,8 +975,9 @@ namespace LanroRio
 		private void ProcessCommand(YMAFieldData fldData){
 			int type = fldData.GetFldType();
 			if (type == YMAUtil.YMA_COMMAND_NEXT){
+				handlingLostFocusEvent = true;
 				currentViewNbr++;
-				XmlDocument xmlDoc = YMAUtil.ProcessForm(this.xmlDoc, currentViewNbr);
+				YMAForm xmlDoc = YMAUtil.ProcessForm((XmlDocument)this.xmlDoc.CloneNode(true), currentViewNbr);
 				if (null != xmlDoc){
 					this.End();
 				}
@@ -985,9 +986,10 @@ namespace LanroRio
 				LoginForm.logOut = false;
 				this.End();
 			}else if (type == YMAUtil.YMA_COMMAND_BACK){
+				handlingLostFocusEvent = true;
 				XmlDocument xDoc = YMAScreenStack.GetInstance().PopScreen();
 				if (null != xDoc){
-					XmlDocument procDoc = YMAUtil.ProcessForm(xDoc, 0);
+					YMAForm procDoc = YMAUtil.ProcessForm(xDoc, 0);
 					if (null != procDoc){
 						End();
 					}
@@ -1138,7 +1140,7 @@ namespace LanroRio
 		}
 
 		public void End(){
-			
+			handlingLostFocusEvent = true;
 			fieldsHashTable = null;
 			focusFieldName = null;
 			formName = null ;
