@@ -53,11 +53,6 @@ namespace CyretraHost
 			thread.Start();
 		}
 
-		public void Stop()
-		{
-			listener.Close();
-		}
-
 		private void Serve()
 		{
 			while (true)
@@ -168,7 +163,7 @@ namespace CyretraHost
 			data.Append(Row("Receive", "/console/receive.ppc", "Mode=Receive"));
 			data.Append(Row("Receipts", "/console/receipts.ppc", "Mode=List"));
 			data.Append("</Tasks>");
-			data.Append("<User value=\"" + Escape(session.userId) + "\"/>");
+			data.Append(Field("User", session.userId));
 			return Screen("Menu", "/console/rfmenu.ppc", new string[] { view.ToString() }, "Tasks", data.ToString(),
 				"<sccsrf value=\"" + session.token + "\"/>");
 		}
@@ -188,7 +183,7 @@ namespace CyretraHost
 			{
 				if (!knownItem)
 					return Error("Unknown item: " + item, "ItemID", "Error");
-				description = item + ": " + GetQuantity(session, item);
+				description = Received(session, item);
 				focus = "Quantity";
 			}
 			if ("ReceiveValQuantity".Equals(action) || "ReceiveUpdSave".Equals(action))
@@ -199,7 +194,7 @@ namespace CyretraHost
 			if ("ReceiveValQuantity".Equals(action))
 			{
 				if (knownItem)
-					description = item + ": " + GetQuantity(session, item);
+					description = Received(session, item);
 				return "<html cachedform=\"true\"><data><Quantity value=\"" + Escape(quantity) + "\"/><Description value=\""
 					+ Escape(description) + "\"/></data></html>";
 			}
@@ -253,7 +248,7 @@ namespace CyretraHost
 			StringBuilder data = new StringBuilder();
 			data.Append("<Items>");
 			foreach (string item in session.items)
-				data.Append(Row(item + ": " + GetQuantity(session, item), "/console/receive.ppc", "ItemID=" + item));
+				data.Append(Row(Received(session, item), "/console/receive.ppc", "ItemID=" + item));
 			data.Append("</Items>");
 			data.Append(Field("Answered", "Answered " + session.receiptsAnswered + " times"));
 			return Screen("Receipts", "/console/receipts.ppc", new string[] { view.ToString() }, "Items", data.ToString(),
@@ -264,6 +259,12 @@ namespace CyretraHost
 		{
 			object quantity = session.quantities[item];
 			return quantity == null ? 0 : (int)quantity;
+		}
+
+		// An item with the quantity received of it so far.
+		private static string Received(YMASession session, string item)
+		{
+			return item + ": " + GetQuantity(session, item);
 		}
 
 		private static string Screen(string name, string target, string[] views, string focus, string data, string extra)

@@ -184,8 +184,7 @@ namespace LanroRio.Tests
 		public void LoginWithHostUnreachableShowsErrorAndStays()
 		{
 			LoginForm loginForm = OpenLoginForm();
-			System.Collections.Hashtable local = (System.Collections.Hashtable)((System.Collections.Hashtable)GetField(loginForm, "hostNamesHashTable"))["Local"];
-			local["URL"] = "127.0.0.1:1";
+			SetHostAddress(loginForm, "127.0.0.1:1");
 			List<string> boxes = LogIn(loginForm, "bob", "secret");
 			Assert.Single(boxes);
 			Assert.Contains("Connection refused", boxes[0]);

@@ -175,11 +175,17 @@ namespace LanroRio.Tests
 		{
 			StartHost();
 			LoginForm loginForm = new LoginForm();
-			Hashtable local = (Hashtable)((Hashtable)GetField(loginForm, "hostNamesHashTable"))["Local"];
-			local["URL"] = "127.0.0.1:" + port;
-			local["ipAddress"] = "127.0.0.1:" + port;
+			SetHostAddress(loginForm, "127.0.0.1:" + port);
 			loginForm.Show();
 			return loginForm;
+		}
+
+		// Points the login screen's host "Local" at the address.
+		public static void SetHostAddress(LoginForm loginForm, string address)
+		{
+			Hashtable local = (Hashtable)((Hashtable)GetField(loginForm, "hostNamesHashTable"))["Local"];
+			local["URL"] = address;
+			local["ipAddress"] = address;
 		}
 
 		public static List<string> LogIn(LoginForm loginForm, string userId, string password)
