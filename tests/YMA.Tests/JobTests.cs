@@ -48,6 +48,15 @@ namespace LanroRio.Tests
 			Assert.Equal("bob", GetControl(menu, "User").Text);
 			Assert.True(YMAUtil.IsCsrfSecurityEnabled());
 			Assert.Equal(16, YMAUtil.GetSecureToken().Length);
+
+			// A host's page with text before its html tag shows; one whose markup doesn't parse shows an error.
+			SetHostAddress(loginForm, AnswerOnce("Welcome\n" + OrderScreen.Replace("refresh", "none")));
+			Assert.Empty(LogIn(loginForm, "bob", "secret"));
+			Assert.Equal("Order", CurrentScreen().GetFormName());
+			SetHostAddress(loginForm, AnswerOnce("<html><body>"));
+			errors = LogIn(loginForm, "bob", "secret");
+			Assert.Single(errors);
+			Assert.StartsWith("Invalid response from host", errors[0]);
 		}
 
 		[Fact]
@@ -183,6 +192,13 @@ namespace LanroRio.Tests
 			string coredll = CaptureCoredll(delegate { Press(GetControl(CurrentScreen(), "Items"), Keys.F10); });
 			Assert.Equal("Menu", CurrentScreen().GetFormName());
 			Assert.Contains("sndPlaySound(\"Default\", 0)", coredll);
+
+			// The first screen after login refreshes with the login's data.
+			LoginForm loginForm = OpenLoginForm();
+			SetHostAddress(loginForm, AnswerOnce(OrderScreen));
+			Assert.Empty(LogIn(loginForm, "bob", "secret"));
+			Assert.Equal("Order", CurrentScreen().GetFormName());
+			Assert.StartsWith("Redirect=", CurrentScreen().GetTimerPostData());
 		}
 
 		[Fact]

@@ -173,11 +173,16 @@ namespace LanroRio.Tests
 			Directory.SetCurrentDirectory(folder);
 			YMAUtil.colmnWidth = 0;
 			YMAUtil.labelIsBold = false;
-			List<string> boxes = AnswerMessageBoxes(delegate { new LoginForm().Show(); });
+			LoginForm loginForm = null;
+			List<string> boxes = AnswerMessageBoxes(delegate { loginForm = new LoginForm(); loginForm.Show(); });
 			Assert.Single(boxes);
 			Assert.StartsWith("Could not read CyretraHostList.xml.", boxes[0]);
 			Assert.Equal(300, YMAUtil.colmnWidth);
 			Assert.True(YMAUtil.labelIsBold);
+
+			boxes = LogIn(loginForm, "bob", "secret");
+			Assert.Equal(new[] { "Host \"\" is not in CyretraHostList.xml" }, boxes);
+			Assert.Null(CurrentScreen());
 		}
 
 		[Fact]

@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -160,14 +161,39 @@ namespace LanroRio.Tests
 		{
 			if (host == null)
 			{
-				TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-				listener.Start();
-				port = ((IPEndPoint)listener.LocalEndpoint).Port;
-				listener.Stop();
+				port = FreePort();
 				host = new YMAHost(port);
 				host.Start();
 			}
 			return port;
+		}
+
+		private static int FreePort()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int free = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return free;
+		}
+
+		// Answers the next request to the address it returns with the page: a host's page that the stand-in doesn't send.
+		public static string AnswerOnce(string page)
+		{
+			string address = "127.0.0.1:" + FreePort();
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add("http://" + address + "/");
+			listener.Start();
+			ThreadPool.QueueUserWorkItem(delegate
+			{
+				HttpListenerContext context = listener.GetContext();
+				new StreamReader(context.Request.InputStream).ReadToEnd();
+				byte[] bytes = Encoding.UTF8.GetBytes(page);
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+				listener.Close();
+			});
+			return address;
 		}
 
 		// The login screen, its host "Local" pointed at the stand-in host started for the tests.

@@ -497,7 +497,13 @@ namespace LanroRio
 			Cursor.Current = Cursors.WaitCursor;
 
 			String name = cmbCyretraHost.Text;
-			Hashtable localHash = (Hashtable)hostNamesHashTable[name];
+			Hashtable localHash = (hostNamesHashTable == null) ? null : (Hashtable)hostNamesHashTable[name];
+			if (localHash == null)
+			{
+				Cursor.Current = Cursors.Default;
+				YMAUtil.ShowError("Host \"" + name + "\" is not in CyretraHostList.xml");
+				return;
+			}
 
 			String ipAddrStr = (String)localHash["ipAddress"];
 			if(ipAddrStr == null)

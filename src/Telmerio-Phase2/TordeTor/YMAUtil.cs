@@ -264,10 +264,9 @@ namespace LanroRio
 		    {
                 string securetoken = "";
 
-		        XmlDocument x = new XmlDocument();
-                if (ymaResponse.xml != null)
+		        XmlDocument x = ymaResponse.xmlDoc;
+                if (ymaResponse.xml != null && ymaResponse.systemError == null)
 		        {
-		            x.LoadXml(ymaResponse.xml);
 		            XmlElement root = x.DocumentElement;
 		            XmlNodeList csrfNodes = root.GetElementsByTagName("sccsrf");
 		            if (csrfNodes.Count > 0)
@@ -362,7 +361,7 @@ namespace LanroRio
 
 							string [] timerTokens = timerTagData.Split(';');
 
-                            string tPostData = callingForm.GetTimerPostData();
+                            string tPostData = (callingForm != null) ? callingForm.GetTimerPostData() : null;
                             if (tPostData == null)
                                 tPostData = formData;
 							newYmaForm.SetTimer( (int.Parse(timerTokens[0])) * 1000, timerTokens[1], tPostData);
