@@ -123,7 +123,7 @@ namespace LanroRio
             if (top > YMAUtil.maxYValue)
             {
                 ctrl.Top = top - YMAUtil.maxYValue;
-                ctrl.Left = YMAUtil.colmnWidth + left;
+                ctrl.Left = YMAUtil.columnWidth + left;
             }
 
         }
@@ -435,7 +435,7 @@ namespace LanroRio
                     YMAUtil.textFontSize = float.Parse(YMAUtil.GetAttribute(root, "TextFontSize"));
                     YMAUtil.textIsBold = bool.Parse(YMAUtil.GetAttribute(root, "TextIsBold"));
                     YMAUtil.maxYValue = YMAUtil.GetIntAttribute(root, "MaxYValue");
-                    YMAUtil.colmnWidth = YMAUtil.GetIntAttribute(root, "ColumnWidth");
+                    YMAUtil.columnWidth = YMAUtil.GetIntAttribute(root, "ColumnWidth");
                     string attrib = YMAUtil.GetAttribute(root, "SoundForError");
                     if (attrib != null)
                     {
@@ -479,7 +479,7 @@ namespace LanroRio
                 YMAUtil.textFontSize = 9f;
                 YMAUtil.textIsBold = false;
                 YMAUtil.maxYValue = 300;
-                YMAUtil.colmnWidth = 300;
+                YMAUtil.columnWidth = 300;
                 YMAUtil.enablePasteFunction = true;
             }
             if (xmlTextReader != null)

@@ -60,7 +60,7 @@ namespace LanroRio
         {
             return validateFlag;
         }
-        public void SetValidateFalg(int validateFlag)
+        public void SetValidateFlag(int validateFlag)
         {
             this.validateFlag = validateFlag;
         }
@@ -116,7 +116,7 @@ namespace LanroRio
             this.mandatoryFlag = mandatoryFlag;
         }
 
-        public int GetExecuteActionkey()
+        public int GetExecuteActionKey()
         {
             return executeactionkey;
         }

@@ -142,10 +142,10 @@ namespace LanroRio
 		public void SetExecuteActionFieldName(string fldName){
 			executeActionFieldName = fldName;
 		}
-		public void SetPassthrougData(string PassthrougData)
+		public void SetPassthroughData(string data)
 		{
-			if (null != PassthrougData)
-				passthroughData = PassthrougData;
+			if (null != data)
+				passthroughData = data;
 		}
 
 		/// <summary>
@@ -176,7 +176,7 @@ namespace LanroRio
 		/// Retrieve the passthorough data
 		/// </summary>
 		/// <returns></returns>
-		public string GetPassthrougData(){
+		public string GetPassthroughData(){
 			return passthroughData ;
 		}
 
@@ -286,7 +286,7 @@ namespace LanroRio
 			if( top > YMAUtil.maxYValue)
 			{
 				top = top - YMAUtil.maxYValue ;
-				left = YMAUtil.colmnWidth + left ;
+				left = YMAUtil.columnWidth + left ;
 			}
 			//Label attribute, validate only applies to text fields
 			String validate = YMAUtil.GetAttribute(node, "validate");
@@ -357,7 +357,7 @@ namespace LanroRio
 				}
 				fldData.SetMandatoryFlag(mandatoryFlag);
 				fldData.SetExecuteActionKey(executeActionKey);
-				fldData.SetValidateFalg(validateFlag);
+				fldData.SetValidateFlag(validateFlag);
 				fldData.SetCurrentValue(currentValue);
 				fldData.SetFldType(type);
 				fldData.SetHotKey(hotKey);
@@ -919,8 +919,8 @@ namespace LanroRio
 			focusFieldName = fldData.GetControlName();
 
 			YMAFieldData targetFieldData = null;
-			if (fldData.GetExecuteActionkey() > 1){
-				targetFieldData = GetFieldDataForHotKey(fldData.GetExecuteActionkey());
+			if (fldData.GetExecuteActionKey() > 1){
+				targetFieldData = GetFieldDataForHotKey(fldData.GetExecuteActionKey());
 				if (targetFieldData != null){
 					SetExecuteActionTarget(targetFieldData.GetUrl());
 					SetExecuteActionFieldName(targetFieldData.GetControlName());

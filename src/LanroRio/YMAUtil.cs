@@ -60,7 +60,7 @@ namespace LanroRio
         public static bool csrfSecurityEnabled = false;
         public static bool checkForCsrfSecurity = true;
         public static int maxYValue = 240;
-        public static int colmnWidth = 300;
+        public static int columnWidth = 300;
 		public static string soundForError = "Default";
 		public static bool deActivateOKButtonOnError = false;
 		public const int YMA_ENTER_KEY = 13;
@@ -375,7 +375,7 @@ namespace LanroRio
 					{
 						if (newYmaForm.GetFormName().Equals(callingForm.GetFormName()) && callingForm.GetExecuteActionTarget() != null)
 						{
-							callingForm.SetPassthrougData(newYmaForm.GetPassthrougData());
+							callingForm.SetPassthroughData(newYmaForm.GetPassthroughData());
 							YMAFieldData fld = null;
 
 							fld =(YMAFieldData) callingForm.fieldsHashTable[callingForm.GetExecuteActionFieldName()];
@@ -628,7 +628,7 @@ namespace LanroRio
 			{
 				YMAForm yForm = (YMAForm)form;
 
-				string form_passthrough = yForm.GetPassthrougData();
+				string form_passthrough = yForm.GetPassthroughData();
 
 				if (form_passthrough != null)
 					retval += form_passthrough;

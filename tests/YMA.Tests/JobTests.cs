@@ -65,7 +65,7 @@ namespace LanroRio.Tests
 			YMAForm form = YMAUtil.ProcessForm(Xml(OrderScreen), 0);
 			Assert.Equal("Order", form.GetFormName());
 			Assert.Equal("/console/order.ppc", form.GetTarget());
-			Assert.Equal("Order=17", form.GetPassthrougData());
+			Assert.Equal("Order=17", form.GetPassthroughData());
 			Assert.Equal("A&B", GetControl(form, "OrderNo").Text);
 			Assert.Equal("a && b", GetControl(form, "Note").Text);
 			Assert.Equal("New", GetControl(form, "Mode").Text);
@@ -143,11 +143,11 @@ namespace LanroRio.Tests
 			Press(GetControl(second, "OrderNo"), Keys.F6);
 			Assert.Empty(AnswerMessageBoxes(delegate { Press(GetControl(CurrentScreen(), "Remark"), Keys.F3); }));
 			YMAForm back = CurrentScreen();
-			Assert.Equal("Order=17", back.GetPassthrougData());
+			Assert.Equal("Order=17", back.GetPassthroughData());
 			Assert.NotNull(back.fieldsHashTable["OrderNo"]);
 
 			Assert.Empty(AnswerMessageBoxes(delegate { Press(GetControl(back, "OrderNo"), Keys.F3); }));
-			Assert.Equal("First", CurrentScreen().GetPassthrougData());
+			Assert.Equal("First", CurrentScreen().GetPassthroughData());
 		}
 
 		[Fact]

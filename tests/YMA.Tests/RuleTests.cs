@@ -99,7 +99,7 @@ namespace LanroRio.Tests
 			Assert.Equal(YMAUtil.YMA_TEXT, orderNo.GetFldType());
 			Assert.Equal(YMAUtil.YMA_MANDATORY_TRUE, orderNo.GetMandatoryFlag());
 			Assert.Equal(YMAUtil.YMA_VALIDATE_ON_CHANGE, orderNo.GetValidateFlag());
-			Assert.Equal(2, orderNo.GetExecuteActionkey());
+			Assert.Equal(2, orderNo.GetExecuteActionKey());
 			YMAFieldData qty = (YMAFieldData)form.fieldsHashTable["Qty"];
 			Assert.Equal(YMAUtil.YMA_VALIDATE_NEVER, qty.GetValidateFlag());
 			Assert.Equal(YMAUtil.YMA_MANDATORY_FALSE, qty.GetMandatoryFlag());
@@ -117,7 +117,7 @@ namespace LanroRio.Tests
 			string secondView = OrderScreen.Replace(@"validate=""always"" left=""0"" top=""0""", @"validate=""always"" left=""0"" top=""4500""");
 			YMAForm view = YMAUtil.ProcessForm(Xml(secondView), 1);
 			Assert.Equal(YMAUtil.YMA_VALIDATE_ALWAYS, ((YMAFieldData)view.fieldsHashTable["Remark"]).GetValidateFlag());
-			Assert.Equal(new System.Drawing.Point(YMAUtil.colmnWidth, 315 - YMAUtil.maxYValue), GetControl(view, "Remark").Location);
+			Assert.Equal(new System.Drawing.Point(YMAUtil.columnWidth, 315 - YMAUtil.maxYValue), GetControl(view, "Remark").Location);
 		}
 
 		[Fact]
@@ -171,13 +171,13 @@ namespace LanroRio.Tests
 			string folder = Path.Combine(Path.GetTempPath(), "yma-empty");
 			Directory.CreateDirectory(folder);
 			Directory.SetCurrentDirectory(folder);
-			YMAUtil.colmnWidth = 0;
+			YMAUtil.columnWidth = 0;
 			YMAUtil.labelIsBold = false;
 			LoginForm loginForm = null;
 			List<string> boxes = AnswerMessageBoxes(delegate { loginForm = new LoginForm(); loginForm.Show(); });
 			Assert.Single(boxes);
 			Assert.StartsWith("Could not read CyretraHostList.xml.", boxes[0]);
-			Assert.Equal(300, YMAUtil.colmnWidth);
+			Assert.Equal(300, YMAUtil.columnWidth);
 			Assert.True(YMAUtil.labelIsBold);
 
 			boxes = LogIn(loginForm, "bob", "secret");
