@@ -63,50 +63,50 @@ namespace LanroRio
 
         private void SetScreenFonts()
         {
-            int rowHeight = YMAUtil.YMA_LABEL_HEIGHT + 5;
-            int rowHeight1 = YMAUtil.YMA_CHAR_HEIGHT + 5;
+            int labelRowHeight = YMAUtil.YMA_LABEL_HEIGHT + 5;
+            int textRowHeight = YMAUtil.YMA_CHAR_HEIGHT + 5;
 
-            FontStyle fontStyle1;
+            FontStyle labelFontStyle;
             if (YMAUtil.labelIsBold)
-                fontStyle1 = FontStyle.Bold;
+                labelFontStyle = FontStyle.Bold;
             else
-                fontStyle1 = FontStyle.Regular;
+                labelFontStyle = FontStyle.Regular;
 
-            lblCyretraHost.Font = new Font(YMAUtil.labelFontName, YMAUtil.labelFontSize, fontStyle1);
-            lblCyretraHost.Height = rowHeight;
+            lblCyretraHost.Font = new Font(YMAUtil.labelFontName, YMAUtil.labelFontSize, labelFontStyle);
+            lblCyretraHost.Height = labelRowHeight;
 
-            lblUserId.Font = new Font(YMAUtil.labelFontName, YMAUtil.labelFontSize, fontStyle1);
-            lblUserId.Height = rowHeight;
+            lblUserId.Font = new Font(YMAUtil.labelFontName, YMAUtil.labelFontSize, labelFontStyle);
+            lblUserId.Height = labelRowHeight;
 
-            lblPassword.Font = new Font(YMAUtil.labelFontName, YMAUtil.labelFontSize, fontStyle1);
-            lblPassword.Height = rowHeight;
+            lblPassword.Font = new Font(YMAUtil.labelFontName, YMAUtil.labelFontSize, labelFontStyle);
+            lblPassword.Height = labelRowHeight;
 
-            lblCopyRight.Font = new Font(YMAUtil.labelFontName, YMAUtil.labelFontSize, fontStyle1);
-            lblCopyRight.Height = rowHeight;
+            lblCopyRight.Font = new Font(YMAUtil.labelFontName, YMAUtil.labelFontSize, labelFontStyle);
+            lblCopyRight.Height = labelRowHeight;
 
-            lblCopyRight1.Font = new Font(YMAUtil.labelFontName, YMAUtil.labelFontSize, fontStyle1);
-            lblCopyRight1.Height = rowHeight;
+            lblCopyRight1.Font = new Font(YMAUtil.labelFontName, YMAUtil.labelFontSize, labelFontStyle);
+            lblCopyRight1.Height = labelRowHeight;
 
-            FontStyle fontStyle2;
+            FontStyle textFontStyle;
             if (YMAUtil.textIsBold)
-                fontStyle2 = FontStyle.Bold;
+                textFontStyle = FontStyle.Bold;
             else
-                fontStyle2 = FontStyle.Regular;
+                textFontStyle = FontStyle.Regular;
 
-            UserId.Font = new Font(YMAUtil.textFontName, YMAUtil.textFontSize, fontStyle2);
-            UserId.Height = rowHeight1;
+            UserId.Font = new Font(YMAUtil.textFontName, YMAUtil.textFontSize, textFontStyle);
+            UserId.Height = textRowHeight;
 
-            Password.Font = new Font(YMAUtil.textFontName, YMAUtil.textFontSize, fontStyle2);
-            Password.Height = rowHeight1;
+            Password.Font = new Font(YMAUtil.textFontName, YMAUtil.textFontSize, textFontStyle);
+            Password.Height = textRowHeight;
 
-            cmbCyretraHost.Font = new Font(YMAUtil.textFontName, YMAUtil.textFontSize, fontStyle2);
-            cmbCyretraHost.Height = rowHeight1;
+            cmbCyretraHost.Font = new Font(YMAUtil.textFontName, YMAUtil.textFontSize, textFontStyle);
+            cmbCyretraHost.Height = textRowHeight;
 
-            cmdExit.Font = new Font(YMAUtil.textFontName, YMAUtil.textFontSize, fontStyle2);
-            cmdExit.Height = rowHeight1;
+            cmdExit.Font = new Font(YMAUtil.textFontName, YMAUtil.textFontSize, textFontStyle);
+            cmdExit.Height = textRowHeight;
 
-            cmdLogin.Font = new Font(YMAUtil.textFontName, YMAUtil.textFontSize, fontStyle2);
-            cmdLogin.Height = rowHeight1;
+            cmdLogin.Font = new Font(YMAUtil.textFontName, YMAUtil.textFontSize, textFontStyle);
+            cmdLogin.Height = textRowHeight;
 
             positionControls(cmdLogin);
             positionControls(cmdExit);
@@ -363,35 +363,35 @@ namespace LanroRio
 
 					Hashtable localHash = new Hashtable(20);
 
-					XmlAttribute attrib = node.Attributes["name"];
-					XmlAttribute attrib1 = node.Attributes["URL"];
-                    XmlAttribute attrib2 = node.Attributes["securemode"];
-                    XmlAttribute attrib3 = node.Attributes["secureURL"];
+					XmlAttribute nameAttrib = node.Attributes["name"];
+					XmlAttribute urlAttrib = node.Attributes["URL"];
+                    XmlAttribute secureModeAttrib = node.Attributes["securemode"];
+                    XmlAttribute secureUrlAttrib = node.Attributes["secureURL"];
 
-                    if (attrib2 != null)
+                    if (secureModeAttrib != null)
                     {
-                        localHash.Add("securemode", attrib2.Value);
-                        localHash.Add("secureURL", attrib3.Value);
+                        localHash.Add("securemode", secureModeAttrib.Value);
+                        localHash.Add("secureURL", secureUrlAttrib.Value);
                     }
                     else
                     {
                         YMAUtil.SetBcMode(true);
                     }
 
-					localHash.Add("URL", attrib1.Value);
-					localHash.Add("ipAddress", attrib1.Value);
+					localHash.Add("URL", urlAttrib.Value);
+					localHash.Add("ipAddress", urlAttrib.Value);
 
-					XmlAttribute attrib4 = node.Attributes["contextRoot"];
-					if( attrib4 != null)
+					XmlAttribute contextRootAttrib = node.Attributes["contextRoot"];
+					if( contextRootAttrib != null)
 					{
-						localHash.Add("contextRoot", attrib4.Value);
+						localHash.Add("contextRoot", contextRootAttrib.Value);
 					}
 					else
 					{
 						localHash.Add("contextRoot", "/cyretra");
 					}
-					cmbCyretraHost.Items.Add(attrib.Value);
-					hostNamesHashTable.Add(attrib.Value, localHash);
+					cmbCyretraHost.Items.Add(nameAttrib.Value);
+					hostNamesHashTable.Add(nameAttrib.Value, localHash);
 				}
                 if (cmbCyretraHost.Items.Count > 0)
                     cmbCyretraHost.SelectedIndex = 0;
@@ -436,16 +436,16 @@ namespace LanroRio
                     YMAUtil.textIsBold = bool.Parse(YMAUtil.GetAttribute(root, "TextIsBold"));
                     YMAUtil.maxYValue = YMAUtil.GetIntAttribute(root, "MaxYValue");
                     YMAUtil.columnWidth = YMAUtil.GetIntAttribute(root, "ColumnWidth");
-                    string attrib = YMAUtil.GetAttribute(root, "SoundForError");
-                    if (attrib != null)
+                    string soundForErrorAttrib = YMAUtil.GetAttribute(root, "SoundForError");
+                    if (soundForErrorAttrib != null)
                     {
-                        YMAUtil.soundForError = attrib;
+                        YMAUtil.soundForError = soundForErrorAttrib;
                     }
 
-                    string attrib1 = YMAUtil.GetAttribute(root, "DeActivateOKButtonOnError");
-                    if (attrib1 != null)
+                    string deActivateOKButtonOnErrorAttrib = YMAUtil.GetAttribute(root, "DeActivateOKButtonOnError");
+                    if (deActivateOKButtonOnErrorAttrib != null)
                     {
-                        YMAUtil.deActivateOKButtonOnError = bool.Parse(attrib1);
+                        YMAUtil.deActivateOKButtonOnError = bool.Parse(deActivateOKButtonOnErrorAttrib);
                     }
                     YMAUtil.sipEnabled = bool.Parse(YMAUtil.GetAttribute(root, "sipEnabled"));
                     YMAUtil.enablePasteFunction = bool.Parse(YMAUtil.GetAttribute(root, "enablePasteFunction"));
@@ -527,14 +527,14 @@ namespace LanroRio
 			localContextRoot = (String)localHash["contextRoot"];
 			YMAUtil.SetContextRoot(localContextRoot);
 
-			String localUrl1 = "/mobile/login.jsp?ApplicationName=YFSSYS00005";
+			String loginUrl = "/mobile/login.jsp?ApplicationName=YFSSYS00005";
 			statusBar1.Text = "Connecting to : " + localUrl;
 			statusBar1.Refresh();
 
 			String loginFormData = GetLoginFormData();
-            bool retVal = YMAUtil.SendRequest(loginFormData, localUrl1, null );
+            bool loginError = YMAUtil.SendRequest(loginFormData, loginUrl, null );
 			
-			if(retVal == true)
+			if(loginError == true)
                 UserId.Focus();
 		}
 
