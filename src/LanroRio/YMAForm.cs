@@ -919,7 +919,7 @@ namespace LanroRio
 			focusFieldName = fldData.GetControlName();
 
 			YMAFieldData targetFieldData = null;
-			if (fldData.GetExecuteActionKey() > 1){
+			if (fldData.GetExecuteActionKey() > YMAUtil.YMA_HOTKEY_HELP){
 				targetFieldData = GetFieldDataForHotKey(fldData.GetExecuteActionKey());
 				if (targetFieldData != null){
 					SetExecuteActionTarget(targetFieldData.GetUrl());
@@ -977,8 +977,8 @@ namespace LanroRio
 			if (type == YMAUtil.YMA_COMMAND_NEXT){
 				handlingLostFocusEvent = true;
 				currentViewNbr++;
-				YMAForm xmlDoc = YMAUtil.ProcessForm((XmlDocument)this.xmlDoc.CloneNode(true), currentViewNbr);
-				if (null != xmlDoc){
+				YMAForm nextViewForm = YMAUtil.ProcessForm((XmlDocument)this.xmlDoc.CloneNode(true), currentViewNbr);
+				if (null != nextViewForm){
 					this.End();
 				}
 			}else if (type == YMAUtil.YMA_COMMAND_LOGOUT){
@@ -989,8 +989,8 @@ namespace LanroRio
 				handlingLostFocusEvent = true;
 				XmlDocument xDoc = YMAScreenStack.GetInstance().PopScreen();
 				if (null != xDoc){
-					YMAForm procDoc = YMAUtil.ProcessForm(xDoc, 0);
-					if (null != procDoc){
+					YMAForm previousForm = YMAUtil.ProcessForm(xDoc, 0);
+					if (null != previousForm){
 						End();
 					}
 				}
@@ -1105,12 +1105,12 @@ namespace LanroRio
 				}else if (hotKey == YMAUtil.YMA_HOTKEY_HELP){
 					handlingLostFocusEvent = true;
 					string message = "F1=This Help";
-					for (int ctr = 2; ctr <= 12; ctr++)
+					for (int ctr = YMAUtil.YMA_HOTKEY_F2; ctr <= YMAUtil.YMA_HOTKEY_F12; ctr++)
 					{
 						fldData = GetFieldDataForHotKey(ctr);
 						if (fldData != null)
 							message = message + "\nF" + ctr + "=" + fldData.GetControl().Text;
-						else if ( ctr == 10){
+						else if ( ctr == YMAUtil.YMA_HOTKEY_F10){
 							message = message + "\nF" + ctr + "=Back to Menu";
 						}
 					}
@@ -1188,10 +1188,10 @@ namespace LanroRio
 		/// </summary>
 		/// <returns> Form data of the task poller</returns>
 		public string GetTimerPostData(){
-			string timerURL = null;
+			string timerPostData = null;
 			if (timer != null)
-				timerURL = timer.GetFormData();
-			return timerURL;
+				timerPostData = timer.GetFormData();
+			return timerPostData;
 		}
 		/// <summary>
 		/// Timer that periodically sends a poll request for the form.
