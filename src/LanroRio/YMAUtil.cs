@@ -264,10 +264,9 @@ namespace LanroRio
 		    {
                 string securetoken = "";
 
-		        XmlDocument x = ymaResponse.xmlDoc;
                 if (ymaResponse.xml != null && ymaResponse.systemError == null)
 		        {
-		            XmlElement root = x.DocumentElement;
+		            XmlElement root = ymaResponse.xmlDoc.DocumentElement;
 		            XmlNodeList csrfNodes = root.GetElementsByTagName("sccsrf");
 		            if (csrfNodes.Count > 0)
 		            {
@@ -306,17 +305,15 @@ namespace LanroRio
 
                     string fieldName;
 
-                    YMAForm yForm = callingForm;
-
                     YMAFieldData fld = null;
                     if (ymaResponse.focusField != null && !ymaResponse.focusField.Equals(""))
-                        fld = (YMAFieldData) yForm.fieldsHashTable[ymaResponse.focusField];
+                        fld = (YMAFieldData) callingForm.fieldsHashTable[ymaResponse.focusField];
 
                     if (fld == null)
                     {
                         fld = null;
-                        if ((fieldName = yForm.GetFocusFieldName()) != null)
-                            fld = (YMAFieldData) yForm.fieldsHashTable[fieldName];
+                        if ((fieldName = callingForm.GetFocusFieldName()) != null)
+                            fld = (YMAFieldData) callingForm.fieldsHashTable[fieldName];
                     }
 
                     if (fld != null)
@@ -329,19 +326,18 @@ namespace LanroRio
                 System.Xml.XmlAttribute cachedForm = ymaResponse.xmlDoc.DocumentElement.Attributes["cachedform"];
 				if (cachedForm != null && "true".Equals(cachedForm.Value))
 				{
-					YMAForm yForm = callingForm;
-					yForm.ProcessData(ymaResponse.xmlDoc);
+					callingForm.ProcessData(ymaResponse.xmlDoc);
 
 					YMAFieldData fld = null;
 					if (ymaResponse.focusField != null && !ymaResponse.focusField.Equals(""))
-						fld = (YMAFieldData) yForm.fieldsHashTable[ymaResponse.focusField];
+						fld = (YMAFieldData) callingForm.fieldsHashTable[ymaResponse.focusField];
 
 					if (fld == null)
 					{
 						fld = null;
                         string fieldName;
-						if ((fieldName = yForm.GetFocusFieldName()) != null)
-							fld = (YMAFieldData) yForm.fieldsHashTable[fieldName];
+						if ((fieldName = callingForm.GetFocusFieldName()) != null)
+							fld = (YMAFieldData) callingForm.fieldsHashTable[fieldName];
 					}
 
 					if (fld != null)
@@ -446,9 +442,9 @@ namespace LanroRio
 				
 				Stream responseStream = webResponse.GetResponseStream();
 
-				string response =((TextReader)new StreamReader(responseStream)).ReadToEnd();
+				string response = new StreamReader(responseStream).ReadToEnd();
 
-				if ((int) webResponse.StatusCode == 302)
+				if (webResponse.StatusCode == HttpStatusCode.Redirect)
 				{
 					ymaResponse = HandleRedirect(webResponse);
 				}
@@ -473,11 +469,11 @@ namespace LanroRio
 			return ymaResponse;
 		}
 
-		private static YMAResponse HandleRedirect(HttpWebResponse l_WebResponse)
+		private static YMAResponse HandleRedirect(HttpWebResponse webResponse)
 		{
 			ServicePointManager.CertificatePolicy = new AcceptAllCertificatePolicy();
 
-			string newUrl = l_WebResponse.GetResponseHeader("Location");
+			string newUrl = webResponse.GetResponseHeader("Location");
 			for(int i = 0; i <3;i++)
 			{
 				int j = newUrl.IndexOf("/");
@@ -601,9 +597,9 @@ namespace LanroRio
 
 					XmlElement root = xmlErrors.DocumentElement;
 					XmlNodeList errorNodes = root.GetElementsByTagName("error");
-					for (int flag = 0; flag < errorNodes.Count; flag ++ )
+					for (int i = 0; i < errorNodes.Count; i++)
 					{
-						XmlNode errorNode = errorNodes.Item(flag);
+						XmlNode errorNode = errorNodes.Item(i);
 						ymaResponse.appError = (errorNode.Attributes["errortxt"]).Value;
 						ymaResponse.focusField = (errorNode.Attributes["focus"]).Value;
 						ymaResponse.appErrorType = (errorNode.Attributes["type"]).Value;
@@ -635,12 +631,12 @@ namespace LanroRio
 
 				YMAFieldData yFld = null;
 				ICollection flds = yForm.fieldsHashTable.Values;
-				IEnumerator flds1 = flds.GetEnumerator();
-				while (flds1.MoveNext())
+				IEnumerator enumerator = flds.GetEnumerator();
+				while (enumerator.MoveNext())
 				{
-					yFld = (YMAFieldData) flds1.Current;
+					yFld = (YMAFieldData) enumerator.Current;
 
-					type = (int)yFld.GetFldType();
+					type = yFld.GetFldType();
 					if (type == YMA_HIDDEN_FLD || type == YMA_TEXT || type == YMA_PROTECTED_TEXT || type == YMA_LABEL)
 					{
 						string delimiter = "";
@@ -804,7 +800,7 @@ namespace LanroRio
 				} 
 				else 
 				{
-					strWtr.Write("%{0:x2}", (int)c);
+					strWtr.Write("%{0:x2}", c);
 				}
 				c = strRdr.Read();
 			}
@@ -864,14 +860,14 @@ namespace LanroRio
 			{
 				MessageBoxButtons messageBoxButtons=MessageBoxButtons.RetryCancel;
 			
-				DialogResult yDR = MessageBox.Show(error, errorType, 
+				DialogResult dialogResult = MessageBox.Show(error, errorType, 
 					messageBoxButtons, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
 
 
-				while(yDR.ToString().Equals("Retry"))
+				while(dialogResult.ToString().Equals("Retry"))
 				{
 					Cursor.Current = Cursors.Default;
-					yDR = MessageBox.Show(error, errorType, 
+					dialogResult = MessageBox.Show(error, errorType, 
 						messageBoxButtons, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
 				}
 			}
